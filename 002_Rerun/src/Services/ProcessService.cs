@@ -34,10 +34,10 @@ namespace Rerun.Services
 				foreach (var processInfo in ConfigurationService.ProcessInfoList)
 				{
 					// FileInfo.Name strips the directory, giving for example app.exe from
-					// C:\x\app.exe.
+					// C:\x\app.exe; the lookup takes it without the extension, app.
 					var executableFile = new FileInfo(processInfo.ExecutableName);
 
-					var list = ProcessUtil.GetProcessesByName(executableFile.Name);
+					var list = ProcessUtil.GetProcessesByName(Path.GetFileNameWithoutExtension(executableFile.Name));
 					if (list.Count == 0)
 					{
 						// Counted on every tick where no instance is found, whether or not the
