@@ -13,6 +13,7 @@ namespace PrerequisitesService
     {
         public PrerequisitesServiceInstaller()
         {
+            InitializeComponent();
         }
 
         [SecurityPermission(SecurityAction.Demand)]
