@@ -37,15 +37,17 @@ namespace Rerun
                     return;
                 }
 
-                // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread,
-                // so ticks can overlap if one check takes longer than the interval.
+                // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread;
+                // AutoReset is off and each tick starts the timer again once its check ends, so
+                // ticks never overlap.
                 timer = new System.Timers.Timer();
                 timer.Interval = ConfigurationService.Interval;
+                timer.AutoReset = false;
                 timer.Elapsed += OnTimedEvent;
-                timer.Enabled = true;
-                // Created after the timer is enabled; its constructor runs a first check
-                // immediately, and an early tick would find processService still null.
+                // Created before the timer is enabled; its constructor runs a first check
+                // immediately, and a tick must not find processService still null.
                 processService = new ProcessService();             
+                timer.Enabled = true;
             }
             catch (Exception ex)
             {
@@ -82,7 +84,12 @@ namespace Rerun
             }
             catch (Exception ex)
             {
-                throw new ApplicationException(ex.Message);
+                // The timer discards exceptions thrown from its handler, so the failure is logged.
+                LoggingService.WriteEventLogEntry(ex.Message, EventLogEntryType.Error);
+            }
+            finally
+            {
+                timer.Start();
             }
         }
     }

@@ -97,8 +97,8 @@ namespace Rerun.Services
 						if (processInfo.NumberOfStarts > ConfigurationService.ApplicationRestartWarningThreshhold &&
                             processInfo.JustStarted)
 						{
-                            // Blocks this timer thread until the user clicks OK; later ticks keep
-                            // firing on other threads meanwhile.
+                            // Blocks this timer thread until the user clicks OK; the next tick waits
+                            // until then.
                             UserNotificationService.ShowSimpleQuestion(string.Format("The application '{0}' has been started {1} time(s). Are we really going to keep playing this game?", processInfo.ExecutableName, processInfo.NumberOfStarts), "Are we really going to keep playing this game?");
                             LoggingService.WriteEventLogEntry(string.Format("Rerun has warned the user after restarting '{0}' {1} time(s)", processInfo.ExecutableName, processInfo.NumberOfStarts), EventLogEntryType.Information);
 						}
