@@ -135,8 +135,8 @@ namespace Tests
         [Fact]
         public void StoppedProgramsAreStartedAndRunningOnesLeftAlone()
         {
-            var withExtension = Watched("r2watched.exe");
-            var withoutExtension = Watched("r2other");
+            var withExtension = Watched("watched.exe");
+            var withoutExtension = Watched("other");
             // Notifications off, so passing the threshold shows no box.
             StartRerun(1, 1, false, withExtension, withoutExtension);
 
@@ -154,7 +154,7 @@ namespace Tests
         [Fact]
         public void RestartsAboveTheThresholdWarnTheUser()
         {
-            var program = Watched("r3watched");
+            var program = Watched("restarted");
             StartRerun(3, 1, true, program);
 
             WaitFor(() => Running(program).Length == 1);
@@ -175,7 +175,7 @@ namespace Tests
         [Fact]
         public void AProgramThatCannotBeStartedEndsRerunWithTheChainLogged()
         {
-            var missing = Path.Combine(folder, "r4missing.exe");
+            var missing = Path.Combine(folder, "missing.exe");
             StartRerun(1, 3, true, missing);
 
             Assert.True(rerun.WaitForExit(30000));
